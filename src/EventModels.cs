@@ -7,6 +7,18 @@ public class PauseEvent
 {
 }
 
+public class PlayGameEvent
+{
+    /// <summary>
+    /// Zero-based index of the night to play.
+    /// </summary>
+    public int Level;
+    public PlayGameEvent(int level)
+    {
+        Level = level;
+    }
+}
+
 public class MoveToFloorEvent
 {
     public Data.PlayerType PlayerType;
