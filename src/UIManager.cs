@@ -187,6 +187,7 @@ public class UIManager : MonoBehaviour
         MainMenuCanvas.SetActive(true);
 
         _currentPageIndex = 0;
+        _UpdatePageView();
         HowToPlayCanvas.SetActive(false);
         CreditCanvas.SetActive(false);
         GameOverCanvas.SetActive(false);
