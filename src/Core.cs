@@ -91,6 +91,22 @@ public class Core : MonoBehaviour
         EventManager.StartListening("GameOverEvent", _OnGameOverEvent);
         EventManager.StartListening("BeatHitEvent", _OnBeatHitEvent);
         EventManager.StartListening(InputManager.PauseEvent.ToString(), _OnPauseEvent);
+        // The pause button raises "PauseEvent", which does what the pause key does.
+        EventManager.StartListening("PauseEvent", _OnPauseEvent);
+        EventManager.StartListening(InputManager.ResetEvent.ToString(), _OnResetEvent);
+    }
+
+    private void _OnResetEvent(object arg0)
+    {
+        // Only during play, neither paused nor over: the night being played starts again as Retry
+        // starts it.
+        if (!_uiManager.GameplayCanvas.activeSelf || _uiManager.PauseCanvas.activeSelf || _uiManager.GameOverCanvas.activeSelf)
+        {
+            return;
+        }
+
+        _GameplayStop();
+        _uiManager.RetryButtonClicked();
     }
 
     private void _OnPauseEvent(object arg0)
