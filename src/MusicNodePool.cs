@@ -89,13 +89,14 @@ public class MusicNodePool : MonoBehaviour
 
 
     /// <summary>
-    /// Returns every node to the pool by deactivating it. The list sizes stay the same.
+    /// Returns every node to the pool by deactivating it, also under a hidden canvas. The list sizes
+    /// stay the same.
     /// </summary>
     public void Reset()
     {
         foreach (var n in _WhiteNodeObjectList)
         {
-            if (n.gameObject.activeInHierarchy)
+            if (n.gameObject.activeSelf)
             {
                 n.gameObject.SetActive(false);
             }
@@ -103,7 +104,7 @@ public class MusicNodePool : MonoBehaviour
 
         foreach (var n in _BlackNodeObjectList)
         {
-            if (n.gameObject.activeInHierarchy)
+            if (n.gameObject.activeSelf)
             {
                 n.gameObject.SetActive(false);
             }
