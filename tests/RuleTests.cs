@@ -1,0 +1,67 @@
+using Xunit;
+
+/// <summary>
+/// The rules that the jobs rest on.
+/// </summary>
+public class RuleTests : GameTest
+{
+    [Fact]
+    public void FloorRules()
+    {
+        Run("click PlayButtonClicked", "key D", "key W");
+        Assert.Equal("White", Floor(2, 3));
+
+        // Back onto its own colour: refused, and free.
+        Run("key S");
+        Assert.Equal(At(2, 3), Find("WhitePlayer").position);
+        Assert.Equal(3, Lives(UI.WhiteLivesList));
+
+        // Onto the other colour with no note: refused, and a life.
+        Run("key A");
+        Assert.Equal(At(2, 3), Find("WhitePlayer").position);
+        Assert.Equal("Black", Floor(1, 3));
+        Assert.Equal(2, Lives(UI.WhiteLivesList));
+    }
+
+    [Fact]
+    public void HitWindowGrades()
+    {
+        // Beat 4.2, 0.2 beat late: Good.
+        Run("click PlayButtonClicked", "wait 4.1", "key W");
+        Assert.Equal("Good", UI.WhiteGradingText.text);
+
+        // Beat 7.63, 0.37 beat early: Bad.
+        Run("wait 1.7", "key W");
+        Assert.Equal("Bad", UI.WhiteGradingText.text);
+        Assert.Equal(At(1, 2), Find("WhitePlayer").position);
+        Assert.Equal(3, Lives(UI.WhiteLivesList));
+
+        // Beat 12.6, past the half-beat window: refused, and a life.
+        Run("wait 2.4667", "key W");
+        Assert.Equal(At(1, 2), Find("WhitePlayer").position);
+        Assert.Equal(2, Lives(UI.WhiteLivesList));
+    }
+
+    [Fact]
+    public void APartnerPressLaterThanHalfASecondIsNotInSync()
+    {
+        Run("click PlayButtonClicked", "key D", "key D", "key W", "wait 0.55", "key UpArrow");
+
+        // Not in sync, the merged piece needs notes for (3, 3): neither half has one.
+        Assert.Equal(At(3, 4), Find("MixedPlayer").position);
+        Assert.Equal(2, Lives(UI.WhiteLivesList));
+        Assert.Equal(2, Lives(UI.BlackLivesList));
+    }
+
+    [Fact]
+    public void EdgesAndMissingTilesRefuseAMoveForFree()
+    {
+        Run("click PlayButtonClicked", "key S", "key A", "key RightArrow", "key RightArrow");
+
+        Assert.Equal(At(1, 4), Find("WhitePlayer").position);
+        Assert.Null(Floor(0, 4));
+        Assert.Equal(At(4, 4), Find("BlackPlayer").position);
+        Assert.Equal(3, Lives(UI.WhiteLivesList));
+        Assert.Equal(3, Lives(UI.BlackLivesList));
+    }
+}
