@@ -5,6 +5,7 @@
 //   wait 1.5                runs frames for that much game time
 //   screen                  prints the active scene as a tree (the stand-in for the renderer)
 using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -53,7 +54,7 @@ public static class StartProgram
                 }
                 break;
             case "wait":
-                for (var frames = (int)Math.Round(float.Parse(words[1]) / Engine.FrameTime); frames > 0; frames--) Engine.RunFrame();
+                for (var frames = (int)Math.Round(float.Parse(words[1], CultureInfo.InvariantCulture) / Engine.FrameTime); frames > 0; frames--) Engine.RunFrame();
                 break;
             case "screen":
                 foreach (var root in Engine.Roots) _Print(root.transform, "");
