@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -54,6 +55,12 @@ public abstract class GameTest : IDisposable
         var floor = levelManager.FloorPlanList[levelManager.Convert2DArrayToArrayIndex(x, y)];
         return floor == null ? null : floor.transform.Cast<Transform>().Single(t => t.gameObject.activeSelf).gameObject.name;
     }
+
+    /// <summary>
+    /// The notes on their way down.
+    /// </summary>
+    protected static IEnumerable<Transform> ActiveNotes =>
+        UI.NotesSpawnParent.transform.Cast<Transform>().Where(t => t.gameObject.activeSelf);
 
     protected static int Lives(GameObject[] icons) => icons.Count(icon => icon.activeSelf);
 

@@ -102,7 +102,7 @@ public class JobTests : GameTest
     public void ANoteIsGradedOrMissed()
     {
         Run("click PlayButtonClicked", "wait 3");
-        var note = UI.NotesSpawnParent.transform.Cast<Transform>().Single(t => t.gameObject.activeSelf);
+        var note = ActiveNotes.Single();
         Assert.InRange(note.position.y, UI.Threshold.transform.position.y, 300f);
 
         Run("wait 1", "key W");
@@ -191,7 +191,7 @@ public class JobTests : GameTest
 
         Run("click NextSongButtonClicked", "wait 1");
         Assert.False(UI.VictoryCanvas.activeSelf);
-        Assert.DoesNotContain(UI.NotesSpawnParent.transform.Cast<Transform>(), t => t.gameObject.activeSelf);
+        Assert.Empty(ActiveNotes);
         Assert.Equal(0, UI.WinnerGameObjectPlaceholder.transform.childCount);
         Assert.Equal("NIGHT 02", UI.GameplayNightNumberText.text);
         Assert.Equal(36, Core.Instance.GetLevelManager().FloorPlanList.Length);
@@ -205,7 +205,7 @@ public class JobTests : GameTest
         Run("click PlayButtonClicked", "wait 3", "click PauseButtonClicked");
         Assert.True(UI.PauseCanvas.activeSelf);
         Assert.Contains("pauses 0-Song", Heard);
-        var note = UI.NotesSpawnParent.transform.Cast<Transform>().Single(t => t.gameObject.activeSelf);
+        var note = ActiveNotes.Single();
         var held = note.position;
 
         Run("wait 1");
@@ -243,7 +243,7 @@ public class JobTests : GameTest
         Assert.Contains("stops 0-Song", Heard);
         Assert.DoesNotContain(Engine.Roots, o => o.name == "FloorParentObject");
         Assert.False(Find("ItemKey").gameObject.activeSelf);
-        Assert.DoesNotContain(UI.NotesSpawnParent.transform.Cast<Transform>(), t => t.gameObject.activeSelf);
+        Assert.Empty(ActiveNotes);
     }
 
     [Fact]
@@ -258,6 +258,6 @@ public class JobTests : GameTest
         Assert.Equal(At(1, 4), Find("WhitePlayer").position);
         Assert.Equal("Gray", Floor(2, 4));
         Assert.Equal(2, Regex.Matches(Heard, "plays 0-Song").Count);
-        Assert.DoesNotContain(UI.NotesSpawnParent.transform.Cast<Transform>(), t => t.gameObject.activeSelf);
+        Assert.Empty(ActiveNotes);
     }
 }
