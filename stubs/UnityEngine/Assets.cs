@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 
@@ -82,9 +83,12 @@ namespace UnityEngine
         {
             foreach (var value in values.EnumerateObject())
             {
-                var type = target.GetType();
-                var field = type.GetField(value.Name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
-                while (field == null) field = (type = type.BaseType).GetField(value.Name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+                // A private field is found on the type that declares it.
+                FieldInfo field = null;
+                for (var type = target.GetType(); field == null; type = type.BaseType)
+                {
+                    field = type.GetField(value.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                }
                 field.SetValue(target, _Value(value.Value, field.FieldType, root));
             }
         }
