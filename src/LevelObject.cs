@@ -4,7 +4,7 @@ using UnityEngine;
 /// Level asset created from the editor's asset menu. It holds the layout, the background and the
 /// spawn cells of the pieces and items.
 /// </summary>
-[CreateAssetMenu(menuName = "Duelt/Level Object")]
+[CreateAssetMenu(menuName = "Level Object")]
 public class LevelObject : ScriptableObject
 {
     /// <summary>
