@@ -105,7 +105,6 @@ public class Core : MonoBehaviour
             return;
         }
 
-        _GameplayStop();
         _uiManager.RetryButtonClicked();
     }
 
@@ -133,9 +132,10 @@ public class Core : MonoBehaviour
     private void _OnPlayEvent(object arg0)
     {
         var playGameEvent = (PlayGameEvent)arg0;
+        // A night still running, as on Retry or R, is stopped and cleared before one is built.
+        _GameplayStop();
 
-        // A level number carried by the event wins. A null event replays _currentLevel. The index
-        // must stay within 0..2.
+        // A level number carried by the event wins. A null event replays _currentLevel.
         var songLevelData = SongLevelList[playGameEvent?.Level ?? _currentLevel];
         var song = Resources.Load<SongObject>(songLevelData.SongObjectPath);
         var levelObject = Resources.Load<LevelObject>(songLevelData.LevelObjectPath);
@@ -193,8 +193,9 @@ public class Core : MonoBehaviour
     private void _OnVictoryEvent(object arg0)
     {
         VictoryEvent victoryEvent = (VictoryEvent)arg0;
-        // Advancing before the reset means a later PlayEvent without a level loads the next entry.
-        _currentLevel++;
+        // Advancing before the reset means a later PlayEvent without a level loads the next entry;
+        // after the last night it goes back to the first.
+        _currentLevel = (_currentLevel + 1) % SongLevelList.Count;
         _winnerGameObject = Instantiate(victoryEvent.PlayerMonoObject, _uiManager.WinnerGameObjectPlaceholder.transform);
         // Local to the UI placeholder, with the model scaled up 250 times.
         _winnerGameObject.transform.localPosition = new Vector3(-10f, -70f, 130f);

@@ -143,8 +143,8 @@ public class FloorMonoObject : MonoBehaviour
 
     public void SetOccupyingOwner(Data.OccupyingOwner occupyingOwner)
     {
-        // Owners accumulate. None, set by Setup, stays set until unset, and then the exact Item
-        // test below cannot match.
+        // Owners accumulate. None, set by Setup, stays set until unset; the exact Item test below
+        // matches only once it is.
         OccupyingOwner |= occupyingOwner;
         _UpdateFloorHeight();
     }

@@ -224,7 +224,9 @@ public class LevelManager
         // NullReferenceException.
         FloorPlanList[Convert2DArrayToArrayIndex(_levelObject.WhitePlayerSpawnCoordinates.x, _levelObject.WhitePlayerSpawnCoordinates.y)].SetOccupyingOwner(Data.OccupyingOwner.Player);
         FloorPlanList[Convert2DArrayToArrayIndex(_levelObject.BlackPlayerSpawnCoordinates.x, _levelObject.BlackPlayerSpawnCoordinates.y)].SetOccupyingOwner(Data.OccupyingOwner.Player);
+        FloorPlanList[Convert2DArrayToArrayIndex(_levelObject.ScissorItemSpawnCoordinates.x, _levelObject.ScissorItemSpawnCoordinates.y)].UnSetOccupyingOwner(Data.OccupyingOwner.None);
         FloorPlanList[Convert2DArrayToArrayIndex(_levelObject.ScissorItemSpawnCoordinates.x, _levelObject.ScissorItemSpawnCoordinates.y)].SetOccupyingOwner(Data.OccupyingOwner.Item);
+        FloorPlanList[Convert2DArrayToArrayIndex(_levelObject.KeyItemSpawnCoordinates.x, _levelObject.KeyItemSpawnCoordinates.y)].UnSetOccupyingOwner(Data.OccupyingOwner.None);
         FloorPlanList[Convert2DArrayToArrayIndex(_levelObject.KeyItemSpawnCoordinates.x, _levelObject.KeyItemSpawnCoordinates.y)].SetOccupyingOwner(Data.OccupyingOwner.Item);
 
         // The base becomes a child before the centre is averaged, so its own position and count

@@ -298,8 +298,7 @@ public class UIManager : MonoBehaviour
         VictoryCanvas.SetActive(false);
         CountDownCanvas.SetActive(true);
         GameplayCanvas.SetActive(true);
-        // Keeps the current pause state instead of forcing the pause canvas hidden.
-        PauseCanvas.SetActive(_pause);
+        PauseCanvas.SetActive(false);
         
         // Retrying NIGHT 03 sends PlayGameEvent(2).
         EventManager.TriggerEvent("PlayEvent", new PlayGameEvent(_currentLevel-1));
@@ -323,8 +322,8 @@ public class UIManager : MonoBehaviour
 
     public void GameOverCanvasOn()
     {
-        // Unlike VictoryCanvasOn, this leaves the gameplay canvas active underneath.
         GameOverCanvas.SetActive(true);
+        GameplayCanvas.SetActive(false);
     }
 
     public void UpdateGrading(PlayerType playerType, Rank rank)

@@ -27,8 +27,8 @@ public class JobTests : GameTest
         Assert.Equal(new[] { "Black", "Black", "Gray", "White", "White" }, Enumerable.Range(0, 5).Select(x => Floor(x, 1)));
         Assert.Equal(At(1, 4), Find("WhitePlayer").position);
         Assert.Equal(At(3, 4), Find("BlackPlayer").position);
-        Assert.Equal(new Vector3(10, 10, 0), Find("ItemKey").position);
-        Assert.Equal(new Vector3(30, 10, 0), Find("ItemScissor").position);
+        Assert.Equal(new Vector3(10, 9.5f, 0), Find("ItemKey").position);
+        Assert.Equal(new Vector3(30, 9.5f, 0), Find("ItemScissor").position);
         Assert.Equal(new Vector3(20, 10, 0), Find("GoalSheet").position);
         Assert.True(Find("ItemKey").gameObject.activeSelf && Find("GoalSheet").gameObject.activeSelf);
         Assert.Contains("stops MenuMusic", Heard);

@@ -1,3 +1,4 @@
+using UnityEngine;
 using Xunit;
 
 /// <summary>
@@ -63,5 +64,60 @@ public class RuleTests : GameTest
         Assert.Equal(At(4, 4), Find("BlackPlayer").position);
         Assert.Equal(3, Lives(UI.WhiteLivesList));
         Assert.Equal(3, Lives(UI.BlackLivesList));
+    }
+
+    [Fact]
+    public void AfterTheLastNightNextSongAndContinuePlayNightOne()
+    {
+        WinNightOne();
+        Run("click NextSongButtonClicked", "key W", "key A", "wait 3.9", "key W", "wait 1.95", "key W", "wait 1.95",
+            "key W", "key W", "key D", "key D", "key D");
+        Run("click NextSongButtonClicked", "key A", "key A", "key W", "key W", "wait 3.5", "key W", "key W", "key W",
+            "key W", "key D", "key D", "key D");
+        Assert.Equal("NIGHT 03", UI.VictoryNightNumberText.text);
+
+        Run("click NextSongButtonClicked");
+        Assert.Equal("NIGHT 01", UI.GameplayNightNumberText.text);
+        Run("click QuitButtonClicked", "click ContinueButtonClicked");
+        Assert.Equal("NIGHT 01", UI.GameplayNightNumberText.text);
+    }
+
+    [Fact]
+    public void RetryFromThePauseScreenStopsTheRunningNight()
+    {
+        Run("click PlayButtonClicked", "wait 3", "click PauseButtonClicked", "click RetryButtonClicked", "wait 0.5", "key D");
+
+        Assert.False(UI.PauseCanvas.activeSelf);
+        Assert.Single(Engine.Roots, o => o.name == "FloorParentObject");
+        Assert.Empty(ActiveNotes);
+        Assert.Equal(At(2, 4), Find("WhitePlayer").position);
+        Assert.Equal(Vector3.zero, Find("MixedPlayer").localScale);
+    }
+
+    [Fact]
+    public void EscapeOnGameOverDoesNotPause()
+    {
+        Run("click PlayButtonClicked", "wait 10", "key Escape");
+
+        Assert.True(UI.GameOverCanvas.activeSelf);
+        Assert.False(UI.PauseCanvas.activeSelf || UI.GameplayCanvas.activeSelf);
+        Assert.DoesNotContain("pauses", Heard);
+
+        Run("click RetryButtonClicked");
+        Assert.True(UI.GameplayCanvas.activeSelf);
+    }
+
+    [Fact]
+    public void AnItemsTileSinksUntilItIsTaken()
+    {
+        Run("click PlayButtonClicked");
+        var keyTile = Core.Instance.GetLevelManager().FloorPlanList[1].transform;
+        Assert.Equal(-0.5f, keyTile.position.y);
+
+        Run("key D", "key W", "key W", "key W", "wait 3.9", "key A", "key W");
+        Assert.Equal(-1f, keyTile.position.y);
+
+        Run("key S");
+        Assert.Equal(0f, keyTile.position.y);
     }
 }
