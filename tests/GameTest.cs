@@ -65,11 +65,21 @@ public abstract class GameTest : IDisposable
     protected static int Lives(GameObject[] icons) => icons.Count(icon => icon.activeSelf);
 
     /// <summary>
-    /// White walks up the gray middle, plays its note on beat 4 onto (1, 1), takes the key on
-    /// (1, 0) and enters the goal.
+    /// On night 01, White walks up the gray middle, plays its note on beat 4 onto (1, 1) and takes
+    /// the key on (1, 0).
+    /// </summary>
+    protected static void TakeTheKey()
+    {
+        Run("key D", "key W", "key W", "key W", "wait 3.9", "key A", "key W");
+    }
+
+    /// <summary>
+    /// White takes the key and enters the goal.
     /// </summary>
     protected static void WinNightOne()
     {
-        Run("click PlayButtonClicked", "key D", "key W", "key W", "key W", "wait 3.9", "key A", "key W", "key D");
+        Run("click PlayButtonClicked");
+        TakeTheKey();
+        Run("key D");
     }
 }

@@ -114,7 +114,7 @@ public class RuleTests : GameTest
         var keyTile = Core.Instance.GetLevelManager().FloorPlanList[1].transform;
         Assert.Equal(-0.5f, keyTile.position.y);
 
-        Run("key D", "key W", "key W", "key W", "wait 3.9", "key A", "key W");
+        TakeTheKey();
         Assert.Equal(-1f, keyTile.position.y);
 
         Run("key S");
