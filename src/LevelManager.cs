@@ -181,10 +181,10 @@ public class LevelManager
         // its previous contents.
         if (lines.Length <= 1) return;
 
-        _xSize = lines.Length;
+        _ySize = lines.Length;
 
         // The column count comes from the first line only.
-        _ySize = Regex.Split(lines[0], Data.SPLIT_RE).Length;
+        _xSize = Regex.Split(lines[0], Data.SPLIT_RE).Length;
 
         FloorPlanList = new FloorMonoObject[_xSize * _ySize];
 
@@ -206,11 +206,10 @@ public class LevelManager
                 // Names that are not a FloorType also leave the cell null.
                 if(Enum.TryParse(floorTypeString, out Data.FloorType result))
                 {
-                    // lines.Length equals _xSize here, so this is the same slot
-                    // Convert2DArrayToArrayIndex(x, y) returns.
-                    FloorPlanList[(y * lines.Length) + x] = GameObject.Instantiate(_floorGameObject).GetComponent<FloorMonoObject>();
-                    FloorPlanList[(y * lines.Length) + x].transform.parent = _parentGameObject.transform;
-                    FloorPlanList[(y * lines.Length) + x].Setup(result, (x, y));
+                    // The same slot Convert2DArrayToArrayIndex(x, y) returns.
+                    FloorPlanList[(y * _xSize) + x] = GameObject.Instantiate(_floorGameObject).GetComponent<FloorMonoObject>();
+                    FloorPlanList[(y * _xSize) + x].transform.parent = _parentGameObject.transform;
+                    FloorPlanList[(y * _xSize) + x].Setup(result, (x, y));
                 
                     if(result == Data.FloorType.Goal)
                     {

@@ -64,6 +64,22 @@ public class RuleTests : GameTest
         Assert.Equal(At(4, 4), Find("BlackPlayer").position);
         Assert.Equal(3, Lives(UI.WhiteLivesList));
         Assert.Equal(3, Lives(UI.BlackLivesList));
+
+        // On a layout wider than it is tall, each tile keeps its cell and the edges are the layout's.
+        var level = Resources.Load<LevelObject>("TutorialLevel");
+        var layout = level.CSV;
+        level.CSV = Resources.Load<TextAsset>("Layouts/Wide");
+        try
+        {
+            Run("key R", "key A", "key S", "key RightArrow", "key RightArrow", "key DownArrow");
+        }
+        finally
+        {
+            level.CSV = layout;
+        }
+        Assert.Equal("Gray", Floor(5, 0));
+        Assert.Equal(At(0, 4), Find("WhitePlayer").position);
+        Assert.Equal(At(5, 4), Find("BlackPlayer").position);
     }
 
     [Fact]
