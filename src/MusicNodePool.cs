@@ -79,7 +79,7 @@ public class MusicNodePool : MonoBehaviour
 
         // When every pooled node is in use, the pool grows by one and keeps the new node for
         // reuse. The lists never shrink.
-        var _noteObj = GameObject.Instantiate(prefab).GetComponent<MusicNode>();
+        var _noteObj = GameObject.Instantiate(prefab, _uiManager.NotesSpawnParent.transform, false).GetComponent<MusicNode>();
 
         _noteObj.Initialize(posX, startY, endY, removeLineY, posZ, beat, floorType);
 

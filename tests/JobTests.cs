@@ -116,6 +116,11 @@ public class JobTests : GameTest
         Assert.Equal(2, Lives(UI.BlackLivesList));
         Run("wait 1");
         Assert.Equal("", UI.WhiteGradingText.text);
+
+        // With every white node of the pool in play, a new one joins the notes on their way down.
+        MusicNode node = null;
+        for (var i = 0; i < 6; i++) node = MusicNodePool.Instance.GetNode(-350f, 300f, -200f, -300f, 0f, 99f, Data.PlayerType.White);
+        Assert.Same(UI.NotesSpawnParent.transform, node.transform.parent);
     }
 
     [Fact]
