@@ -86,9 +86,8 @@ public class PlayerManager
 
     private void _MovePlayer(PlayerMonoObject player, Vector2Int indexCoordinate)
     {
-        // With a null floor list this check is false and indexing below throws; only an empty list
-        // returns early.
-        if (_levelManager.FloorPlanList?.Length == 0)
+        // A null or empty floor list returns early.
+        if ((_levelManager.FloorPlanList?.Length ?? 0) == 0)
         {
             return;
         }
