@@ -206,10 +206,9 @@ public class LevelManager
                 // Names that are not a FloorType also leave the cell null.
                 if(Enum.TryParse(floorTypeString, out Data.FloorType result))
                 {
-                    // The same slot Convert2DArrayToArrayIndex(x, y) returns.
-                    FloorPlanList[(y * _xSize) + x] = GameObject.Instantiate(_floorGameObject).GetComponent<FloorMonoObject>();
-                    FloorPlanList[(y * _xSize) + x].transform.parent = _parentGameObject.transform;
-                    FloorPlanList[(y * _xSize) + x].Setup(result, (x, y));
+                    FloorPlanList[Convert2DArrayToArrayIndex(x, y)] = GameObject.Instantiate(_floorGameObject).GetComponent<FloorMonoObject>();
+                    FloorPlanList[Convert2DArrayToArrayIndex(x, y)].transform.parent = _parentGameObject.transform;
+                    FloorPlanList[Convert2DArrayToArrayIndex(x, y)].Setup(result, (x, y));
                 
                     if(result == Data.FloorType.Goal)
                     {
