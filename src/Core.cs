@@ -42,13 +42,11 @@ public class Core : MonoBehaviour
     /// </summary>
     public Core()
     {
-        var songLevelList = new List<SongLevelData>();
+        SongLevelList = new List<SongLevelData>();
         
-        songLevelList.Add(new SongLevelData { LevelNumber = 1, SongObjectPath = "Songs/0-Song", LevelObjectPath = "TutorialLevel"});
-        songLevelList.Add(new SongLevelData { LevelNumber = 2, SongObjectPath = "Songs/1-Song", LevelObjectPath = "Level1"});
-        songLevelList.Add(new SongLevelData { LevelNumber = 3, SongObjectPath = "Songs/2-Song", LevelObjectPath = "Level2"});
-
-        SongLevelList = songLevelList;
+        SongLevelList.Add(new SongLevelData { LevelNumber = 1, SongObjectPath = "Songs/0-Song", LevelObjectPath = "TutorialLevel"});
+        SongLevelList.Add(new SongLevelData { LevelNumber = 2, SongObjectPath = "Songs/1-Song", LevelObjectPath = "Level1"});
+        SongLevelList.Add(new SongLevelData { LevelNumber = 3, SongObjectPath = "Songs/2-Song", LevelObjectPath = "Level2"});
     }
 
     private void Awake()
