@@ -48,30 +48,30 @@ public class MusicNodePool : MonoBehaviour
         }
     }
 
-    public MusicNode GetNode(float posX, float startY, float endY,float removeLineY, float posZ, float beat, Data.PlayerType floorType)
+    public MusicNode GetNode(float posX, float startY, float endY,float removeLineY, float posZ, float beat, Data.PlayerType playerType)
     {
-        List<MusicNode> _list;
+        List<MusicNode> list;
         GameObject prefab;
         // Any player type other than White takes the black list and prefab.
-        if (floorType != Data.PlayerType.White)
+        if (playerType != Data.PlayerType.White)
         {
-            _list = _BlackNodeObjectList;
+            list = _BlackNodeObjectList;
             prefab = BlackNodePrefab;
 
         }
         else
         {
-            _list = _WhiteNodeObjectList;
+            list = _WhiteNodeObjectList;
             prefab = WhiteNodePrefab;
         }
 
-        foreach (var n in _list)
+        foreach (var n in list)
         {
             if (!n.gameObject.activeInHierarchy)
             {
                 // Initialize runs before SetActive(true), so the node already has its data when it
                 // becomes active.
-                n.Initialize(posX, startY,endY,removeLineY, posZ, beat, floorType);
+                n.Initialize(posX, startY,endY,removeLineY, posZ, beat, playerType);
                 n.gameObject.SetActive(true);
                 return n;
             }
@@ -79,12 +79,12 @@ public class MusicNodePool : MonoBehaviour
 
         // When every pooled node is in use, the pool grows by one and keeps the new node for
         // reuse. The lists never shrink.
-        var _noteObj = GameObject.Instantiate(prefab, _uiManager.NotesSpawnParent.transform, false).GetComponent<MusicNode>();
+        var noteObj = GameObject.Instantiate(prefab, _uiManager.NotesSpawnParent.transform, false).GetComponent<MusicNode>();
 
-        _noteObj.Initialize(posX, startY, endY, removeLineY, posZ, beat, floorType);
+        noteObj.Initialize(posX, startY, endY, removeLineY, posZ, beat, playerType);
 
-        _list.Add(_noteObj);
-        return _noteObj;
+        list.Add(noteObj);
+        return noteObj;
     }
 
 
