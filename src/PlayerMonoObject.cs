@@ -51,9 +51,9 @@ public class PlayerMonoObject : MonoBehaviour
         IndexCoordinates = new Vector2Int(IndexCoordinates.x + newCoordinates.x, IndexCoordinates.y + newCoordinates.y);
     }
 
-    public void UpdateLife(int i)
+    public void UpdateLife(int updateValue)
     {
-       LivesLeft += i;
+       LivesLeft += updateValue;
 
        EventManager.TriggerEvent("UpdateLivesUIEvent", new UpdateLivesUIEvent(PlayerType, LivesLeft));
     }
