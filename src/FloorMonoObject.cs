@@ -117,9 +117,9 @@ public class FloorMonoObject : MonoBehaviour
     /// Gray is always passable, and the goal is passable when an item is held. A non-Mixed player
     /// cannot step onto its own colour. Every other move requires the same rhythm.
     /// </summary>
-    public bool CheckIsMovePossible(PlayerMonoObject player, out Data.Conditions hasExtraCondition)
+    public bool CheckIsMovePossible(PlayerMonoObject player, out Data.Conditions extraCondition)
     {
-        hasExtraCondition = Data.Conditions.None;
+        extraCondition = Data.Conditions.None;
         
         if (_floorType == Data.FloorType.Gray)
         {
@@ -127,7 +127,7 @@ public class FloorMonoObject : MonoBehaviour
         }
         if (_floorType == Data.FloorType.Goal)
         {
-            hasExtraCondition = Data.Conditions.HasItem;
+            extraCondition = Data.Conditions.HasItem;
             return true;
         }
 
@@ -137,7 +137,7 @@ public class FloorMonoObject : MonoBehaviour
             return false;
         }
         
-        hasExtraCondition = Data.Conditions.IsSameRhythm;
+        extraCondition = Data.Conditions.IsSameRhythm;
         return true;
     }
 
