@@ -230,10 +230,9 @@ public class LevelManager
         // The base becomes a child before the centre is averaged, so its own position and count
         // are part of the result.
         var baseGameObject = GameObject.Instantiate(_base, _parentGameObject.transform, true);
-        var centerPoint = new Vector3(0, 0, 0);
-        centerPoint = _parentGameObject.transform
+        var centerPoint = _parentGameObject.transform
                 .Cast<Transform>()
-                .Aggregate(centerPoint, (current, child) => current + child.position);
+                .Aggregate(Vector3.zero, (current, child) => current + child.position);
 
         var center = centerPoint / _parentGameObject.transform.childCount;
         // Only x and z follow the tile centre; the base always sits at height -10.
